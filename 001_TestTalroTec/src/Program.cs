@@ -1,3 +1,5 @@
+using System;
+using System.Net;
 using System.Net.Sockets;
 
 using NUnit.Framework;
@@ -9,20 +11,37 @@ namespace Test_TalroTec
     [TestFixture]
     class Program
     {
+        // 裝置 10.10.100.219 的替身: 本機 TcpListener, 位址由 TALROTEC_HOST 設定
+        private static string host = Environment.GetEnvironmentVariable("TALROTEC_HOST") ?? "127.0.0.1";
+        private TcpListener device;
+
         static void Main(string[] args)
         {
+        }
+
+        [OneTimeSetUp]
+        public void startDevice()
+        {
+            device = new TcpListener(IPAddress.Loopback, 6050);
+            device.Start();
+        }
+
+        [OneTimeTearDown]
+        public void stopDevice()
+        {
+            device.Stop();
         }
 
         [Test]
         public void testTalroTecASYNC()
         {
-            Assert.AreEqual(true, SocketTimeout.execASYNC("10.10.100.219", (int)6050, (int)20));
+            Assert.AreEqual(true, SocketTimeout.execASYNC(host, (int)6050, (int)20));
         }
 
         [Test]
         public void testTalroTecByTimer()
         {
-            Assert.AreEqual(true, SocketTimeout.execByTimer("10.10.100.219", (int)6050, (int)10));
+            Assert.AreEqual(true, SocketTimeout.execByTimer(host, (int)6050, (int)10));
         }
     }
 }
