@@ -43,5 +43,27 @@ namespace Test_TalroTec
         {
             Assert.AreEqual(true, SocketTimeout.execByTimer(host, (int)6050, (int)10));
         }
+
+        [Test]
+        public void testTalroTecRefused()
+        {
+            Assert.AreEqual(false, SocketTimeout.execASYNC(host, (int)6051, (int)1));
+            Assert.AreEqual(false, SocketTimeout.execByTimer(host, (int)6051, (int)1));
+        }
+
+        [Test]
+        public void testTalroTecASYNCTimeout()
+        {
+            // backlog 0 且已有一個未 accept 的連線, 下一個連線會卡住
+            TcpListener full = new TcpListener(IPAddress.Loopback, 0);
+            full.Start(0);
+            int port = ((IPEndPoint)full.LocalEndpoint).Port;
+            using (TcpClient waiting = new TcpClient())
+            {
+                waiting.Connect(IPAddress.Loopback, port);
+                Assert.Throws<ApplicationException>(() => SocketTimeout.execASYNC(host, port, (int)1));
+            }
+            full.Stop();
+        }
     }
 }

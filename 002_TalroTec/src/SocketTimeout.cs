@@ -29,7 +29,7 @@ namespace TalroTec
                     throw new ApplicationException("Failed to connect server.");
                 }
                 tmr.Change(-1, -1);
-                return success;
+                return socket.Connected;
             }
             finally
             {
