@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 using NUnit.Framework;
 
@@ -52,18 +54,32 @@ namespace Test_TalroTec
         }
 
         [Test]
-        public void testTalroTecASYNCTimeout()
+        public void testTalroTecConcurrent()
+        {
+            // 兩個同時的呼叫各自倒數完整的逾時
+            double otherSeconds = 0;
+            Thread other = new Thread(() => { Stopwatch w = Stopwatch.StartNew(); SocketTimeout.execByTimer(host, (int)6051, (int)2); otherSeconds = w.Elapsed.TotalSeconds; });
+            other.Start();
+            Stopwatch watch = Stopwatch.StartNew();
+            SocketTimeout.execByTimer(host, (int)6051, (int)2);
+            other.Join();
+            Assert.GreaterOrEqual(watch.Elapsed.TotalSeconds, 1.5);
+            Assert.GreaterOrEqual(otherSeconds, 1.5);
+        }
+
+        [Test, Timeout(10000)]
+        public void testTalroTecTimeout()
         {
             // backlog 0 且已有一個未 accept 的連線, 下一個連線會卡住
-            TcpListener full = new TcpListener(IPAddress.Loopback, 0);
+            using TcpListener full = new TcpListener(IPAddress.Loopback, 0);
             full.Start(0);
             int port = ((IPEndPoint)full.LocalEndpoint).Port;
             using (TcpClient waiting = new TcpClient())
             {
                 waiting.Connect(IPAddress.Loopback, port);
                 Assert.Throws<ApplicationException>(() => SocketTimeout.execASYNC(host, port, (int)1));
+                Assert.AreEqual(false, SocketTimeout.execByTimer(host, port, (int)1));
             }
-            full.Stop();
         }
     }
 }

@@ -8,64 +8,78 @@ namespace TalroTec
     {
         private static Timer tmr;
         private static TimerCallback tmrCbk;
-        private static int connectTimeout;
+        private static volatile int connectTimeout;
+        private static readonly object tmrLock = new object();
 
         public static bool execASYNC(string IPHost, int port, int timeOut)
         {
-            connectTimeout = timeOut;
-            tmrCbk = new TimerCallback(timer);
-            tmr = new Timer(tmrCbk);
-            tmr.Change(1000, 1000);
-
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            try
+            lock (tmrLock)
             {
-                IAsyncResult result = socket.BeginConnect(IPHost, port, null, null);
-                bool success = result.AsyncWaitHandle.WaitOne(timeOut*1000, true);
-
-                if (!success)
-                {
-                    socket.Close();
-                    throw new ApplicationException("Failed to connect server.");
-                }
-                tmr.Change(-1, -1);
-                return socket.Connected;
-            }
-            finally
-            {
-                socket.Close();
-            }   
-        }
-        public static bool execByTimer(string IPHost, int port, int timeOut)
-        {
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            try
-            {
-                // 設定連線逾時的計數與update timer ticker
                 connectTimeout = timeOut;
                 tmrCbk = new TimerCallback(timer);
                 tmr = new Timer(tmrCbk);
                 tmr.Change(1000, 1000);
 
-                while (connectTimeout > 0)
+                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                try
                 {
-                    try
+                    IAsyncResult result = socket.BeginConnect(IPHost, port, null, null);
+                    bool success = result.AsyncWaitHandle.WaitOne(timeOut*1000, true);
+
+                    if (!success)
                     {
-                        socket.Connect(IPHost, port);
-                        tmr.Change(-1, -1);
-                        break;
+                        socket.Close();
+                        throw new ApplicationException("Failed to connect server.");
                     }
-                    catch (SocketException ex)
-                    {
-                        Console.WriteLine(ex.ErrorCode + ": " + ex.Message);
-                    }
+                    tmr.Dispose();
+                    return socket.Connected;
                 }
-              
-                return socket.Connected;
+                finally
+                {
+                    socket.Close();
+                    tmr.Dispose();
+                }   
             }
-            finally
+        }
+        public static bool execByTimer(string IPHost, int port, int timeOut)
+        {
+            lock (tmrLock)
             {
-                socket.Close();
+                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                try
+                {
+                    // 設定連線逾時的計數與update timer ticker
+                    connectTimeout = timeOut;
+                    tmrCbk = new TimerCallback(timer);
+                    tmr = new Timer(tmrCbk);
+                    tmr.Change(1000, 1000);
+
+                    while (connectTimeout > 0)
+                    {
+                        try
+                        {
+                            IAsyncResult result = socket.BeginConnect(IPHost, port, null, null);
+                            if (!result.AsyncWaitHandle.WaitOne(connectTimeout * 1000, true))
+                            {
+                                break;
+                            }
+                            socket.EndConnect(result);
+                            tmr.Dispose();
+                            break;
+                        }
+                        catch (SocketException ex)
+                        {
+                            Console.WriteLine(ex.ErrorCode + ": " + ex.Message);
+                        }
+                    }
+              
+                    return socket.Connected;
+                }
+                finally
+                {
+                    socket.Close();
+                    tmr.Dispose();
+                }
             }
         }
         private static void timer(object state)
@@ -75,7 +89,7 @@ namespace TalroTec
             if (connectTimeout <= 0)
             {
                 Timer stateTimer = (Timer)state;
-                stateTimer.Change(-1, -1);
+                stateTimer.Dispose();
             }
         }
 
