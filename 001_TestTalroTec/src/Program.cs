@@ -37,20 +37,20 @@ namespace Test_TalroTec
         [Test]
         public void testTalroTecASYNC()
         {
-            Assert.AreEqual(true, SocketTimeout.execASYNC(host, (int)6050, (int)20));
+            Assert.AreEqual(true, SocketTimeout.execASYNC(host, 6050, 20));
         }
 
         [Test]
         public void testTalroTecByTimer()
         {
-            Assert.AreEqual(true, SocketTimeout.execByTimer(host, (int)6050, (int)10));
+            Assert.AreEqual(true, SocketTimeout.execByTimer(host, 6050, 10));
         }
 
         [Test]
         public void testTalroTecRefused()
         {
-            Assert.AreEqual(false, SocketTimeout.execASYNC(host, (int)6051, (int)1));
-            Assert.AreEqual(false, SocketTimeout.execByTimer(host, (int)6051, (int)1));
+            Assert.AreEqual(false, SocketTimeout.execASYNC(host, 6051, 1));
+            Assert.AreEqual(false, SocketTimeout.execByTimer(host, 6051, 1));
         }
 
         [Test]
@@ -58,10 +58,10 @@ namespace Test_TalroTec
         {
             // 兩個同時的呼叫各自倒數完整的逾時
             double otherSeconds = 0;
-            Thread other = new Thread(() => { Stopwatch w = Stopwatch.StartNew(); SocketTimeout.execByTimer(host, (int)6051, (int)2); otherSeconds = w.Elapsed.TotalSeconds; });
+            Thread other = new Thread(() => { Stopwatch w = Stopwatch.StartNew(); SocketTimeout.execByTimer(host, 6051, 2); otherSeconds = w.Elapsed.TotalSeconds; });
             other.Start();
             Stopwatch watch = Stopwatch.StartNew();
-            SocketTimeout.execByTimer(host, (int)6051, (int)2);
+            SocketTimeout.execByTimer(host, 6051, 2);
             other.Join();
             Assert.GreaterOrEqual(watch.Elapsed.TotalSeconds, 1.5);
             Assert.GreaterOrEqual(otherSeconds, 1.5);
@@ -77,8 +77,8 @@ namespace Test_TalroTec
             using (TcpClient waiting = new TcpClient())
             {
                 waiting.Connect(IPAddress.Loopback, port);
-                Assert.Throws<ApplicationException>(() => SocketTimeout.execASYNC(host, port, (int)1));
-                Assert.AreEqual(false, SocketTimeout.execByTimer(host, port, (int)1));
+                Assert.Throws<ApplicationException>(() => SocketTimeout.execASYNC(host, port, 1));
+                Assert.AreEqual(false, SocketTimeout.execByTimer(host, port, 1));
             }
         }
     }
