@@ -31,7 +31,6 @@ namespace TalroTec
                         socket.Close();
                         throw new ApplicationException("Failed to connect server.");
                     }
-                    tmr.Dispose();
                     return socket.Connected;
                 }
                 finally
@@ -64,7 +63,6 @@ namespace TalroTec
                                 break;
                             }
                             socket.EndConnect(result);
-                            tmr.Dispose();
                             break;
                         }
                         catch (SocketException ex)
